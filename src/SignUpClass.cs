@@ -1,0 +1,4 @@
+public class SignUpClass
+{
+    public int userId;
+}
