@@ -232,6 +232,7 @@ public class GameManager : MonoBehaviour
         userManager.Activation = false;
 
         boardManager.Initilize(MainData.Ins.prefabs.newPanelPrefab, 15);
+        notifyPanel.Initialize();
 
         packData = GetPackData();
         //read data from saveFile
@@ -841,7 +842,7 @@ public class GameManager : MonoBehaviour
 
         // Checked before AddStar, so the popup fires when the new star total is a multiple of 4.
         // Example: 7 stars gives (7+1)%4 == 0, so the popup opens and the total becomes 8.
-        if (!MainData.GetGiftState() && (MainData.GetStarCount + 1) % 4 == 0)
+        if (MainData.GetGiftState() && (MainData.GetStarCount + 1) % 4 == 0)
         {
             //Show gift menu
             StartCoroutine(ShowRatePopup());

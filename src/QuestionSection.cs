@@ -69,9 +69,9 @@ public class QuestionSection : MonoBehaviour
 
             // Initilize Sentences
             this.questionUI[i].Initilize(
-                                    line: clueSentence,
-                                    anwser: answerSample.faConvert(),
-                                    index: i + 1);
+                                    clue: clueSentence,
+                                    answer: answerSample.faConvert(),
+                                    number: i + 1);
 
             // Solved rows use 0 as SolveQuestion's second argument, while CheckRightQuestion
             // passes 2.

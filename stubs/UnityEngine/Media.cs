@@ -1,0 +1,175 @@
+// Stand-in for part of Unity's engine: textures, sprites, audio, animation and particles as plain
+// placeholders that keep their settings; nothing is drawn, played or emitted.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+        public virtual int width { get; protected set; }
+        public virtual int height { get; protected set; }
+    }
+
+    public class Texture2D : Texture
+    {
+        public Texture2D(int width, int height)
+        {
+            this.width = width;
+            this.height = height;
+        }
+
+        /// <summary>
+        /// A texture of an image file's bytes: a PNG's own size, 8 x 8 for anything else.
+        /// </summary>
+        internal Texture2D(byte[] data) : this(8, 8)
+        {
+            bytes = data;
+            if (data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+            {
+                width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
+                height = (data[20] << 24) | (data[21] << 16) | (data[22] << 8) | data[23];
+            }
+        }
+
+        internal byte[] bytes { get; private set; }
+    }
+
+    public sealed class Sprite : Object
+    {
+        private Sprite()
+        {
+        }
+
+        public Texture2D texture { get; private set; }
+        public Rect rect { get; private set; }
+        public Vector2 pivot { get; private set; }
+
+        /// <summary>
+        /// A blank sprite of the texture.
+        /// </summary>
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
+        {
+            return new Sprite { texture = texture, rect = rect, pivot = pivot };
+        }
+    }
+
+    public sealed class AudioClip : Object
+    {
+        private AudioClip()
+        {
+        }
+
+        public float length { get; private set; }
+
+        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+        {
+            return new AudioClip { name = name, length = (float)lengthSamples / frequency };
+        }
+    }
+
+    /// <summary>
+    /// Keeps clip, volume and whether it was told to play; no sound is made.
+    /// </summary>
+    public sealed class AudioSource : Behaviour
+    {
+        [SerializeField]
+        private AudioClip m_Clip;
+        [SerializeField]
+        private float m_Volume = 1;
+        private bool playing;
+
+        public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
+        public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
+        public bool isPlaying { get { return playing; } }
+
+        public void Play()
+        {
+            playing = true;
+        }
+
+        public void Stop()
+        {
+            playing = false;
+        }
+    }
+
+    public sealed class AudioListener : Behaviour
+    {
+    }
+
+    public sealed class Animator : Behaviour
+    {
+        public void SetTrigger(string name)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Unlike Unity's, its length can be set, so a clip can be made in code.
+    /// </summary>
+    public sealed class AnimationClip : Object
+    {
+        public float length { get; set; }
+    }
+
+    public sealed class AnimationState
+    {
+        internal AnimationState(AnimationClip clip)
+        {
+            this.clip = clip;
+        }
+
+        public AnimationClip clip { get; private set; }
+        public string name { get { return clip.name; } }
+        public float length { get { return clip.length; } }
+    }
+
+    /// <summary>
+    /// Holds clips by name; playing does nothing.
+    /// </summary>
+    public sealed class Animation : Behaviour
+    {
+        [SerializeField]
+        private List<AnimationClip> m_Clips = new List<AnimationClip>();
+
+        public AnimationState this[string name]
+        {
+            get
+            {
+                var clip = m_Clips.Find(c => c.name == name);
+                return clip == null ? null : new AnimationState(clip);
+            }
+        }
+
+        public void AddClip(AnimationClip clip, string newName)
+        {
+            m_Clips.RemoveAll(c => c.name == newName);
+            m_Clips.Add(new AnimationClip { name = newName, length = clip.length });
+        }
+
+        public void CrossFade(string animation)
+        {
+        }
+
+        public bool Play(string animation)
+        {
+            return this[animation] != null;
+        }
+    }
+
+    public sealed class ParticleSystem : Component
+    {
+        public void Emit(int count)
+        {
+        }
+
+        public void Play()
+        {
+        }
+
+        public void Stop()
+        {
+        }
+    }
+}
