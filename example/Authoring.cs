@@ -163,7 +163,6 @@ public static class Authoring
                 { "بال", "چر", "نا", "خه", "شت" },
                 { "رن", "ی", "ال", "ج", "س" }
             }))
-
     };
 
     public static void Run()

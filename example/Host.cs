@@ -137,7 +137,7 @@ public class Host
     public string Screen()
     {
         var lines = new List<string>();
-        foreach (var go in DrawOrder().Where(go => go.activeInHierarchy))
+        foreach (var go in DrawOrder().Where(Shown))
         {
             var path = PathOf(go);
             var text = go.GetComponent<Text>();
@@ -174,7 +174,7 @@ public class Host
         {
             return "touch is not enabled yet";
         }
-        if (!target.activeInHierarchy)
+        if (!Shown(target))
         {
             return "not shown";
         }
@@ -186,12 +186,31 @@ public class Host
         int index = order.IndexOf(target);
         foreach (var blocker in Scene.Blockers)
         {
-            if (blocker.activeInHierarchy && order.IndexOf(blocker) > index && !target.transform.IsChildOf(blocker.transform))
+            if (Shown(blocker) && order.IndexOf(blocker) > index && !target.transform.IsChildOf(blocker.transform))
             {
                 return "covered by " + PathOf(blocker);
             }
         }
         return null;
+    }
+
+    /// <summary>
+    /// Active, and not shrunk to nothing by a fade or a hide that scales it to zero.
+    /// </summary>
+    private static bool Shown(GameObject go)
+    {
+        if (!go.activeInHierarchy)
+        {
+            return false;
+        }
+        for (var node = go.transform; node != null; node = node.parent)
+        {
+            if (node.localScale.x == 0 || node.localScale.y == 0)
+            {
+                return false;
+            }
+        }
+        return true;
     }
 
     private static List<GameObject> DrawOrder()

@@ -349,7 +349,7 @@ public static class Scene
         var slides = Panel(root, "Slides").AddComponent<SlideManager>();
         var menuObject = Blocker(Panel(slides.transform, "SlideMenu"));
         var menu = menuObject.AddComponent<SlideMenu>();
-        Set(menu, "background", menuObject.AddComponent<Image>());
+        Set(menu, "background", menuObject.GetComponent<Image>());
         Set(menu, "nextButton", MakeButton(menuObject.transform, "Next", "Next"));
         Set(menu, "nextAssistor", MakeButton(menuObject.transform, "NextPage", null));
         Set(menu, "backButton", MakeButton(menuObject.transform, "Previous", "Previous"));

@@ -1,6 +1,6 @@
-// Stand-in for part of Unity's engine: the player loop (driven by the host through EngineHost),
-// messages, coroutines and their yield instructions, Time, Input, Application, Debug, Screen and
-// QualitySettings. Plain: a frame takes no real time and renders nothing.
+// Plain stand-in for part of Unity's engine: the player loop (driven by the host through
+// EngineHost), messages, coroutines and their yield instructions, Time, Input, Application, Debug,
+// Screen and QualitySettings. A frame takes no real time and renders nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,7 +46,6 @@ namespace UnityEngine
         }
 
         internal static double Now { get { return ticks * Step; } }
-        internal static int FrameCount { get { return frame; } }
 
         /// <summary>
         /// Forgets the scene, pending Starts and coroutines; time, quit flag, keys, opened URLs,
@@ -108,8 +107,9 @@ namespace UnityEngine
 
         /// <summary>
         /// One frame: pending Starts; one fixed step (WaitForFixedUpdate); Update; coroutines
-        /// waiting on null, WaitForSeconds, a finished routine or a CustomYieldInstruction;
-        /// WaitForEndOfFrame; then Time.time moves on by Time.deltaTime.
+        /// waiting on null, WaitForSeconds (game time) or a CustomYieldInstruction such as WWW;
+        /// WaitForEndOfFrame; then Time.time moves on by Time.deltaTime. A coroutine waiting on
+        /// another resumes as soon as that one ends.
         /// </summary>
         public static void Frame()
         {
@@ -553,17 +553,11 @@ namespace UnityEngine
         public static float time { get { return (float)EngineHost.Now; } }
         public static float deltaTime { get { return 0.02f; } }
         public static float fixedDeltaTime { get { return 0.02f; } }
-        public static int frameCount { get { return EngineHost.FrameCount; } }
     }
 
     public static class Input
     {
         public static bool GetKeyDown(KeyCode key)
-        {
-            return EngineHost.IsKeyDown(key);
-        }
-
-        public static bool GetKey(KeyCode key)
         {
             return EngineHost.IsKeyDown(key);
         }
@@ -644,21 +638,6 @@ namespace UnityEngine
             Console.WriteLine(message ?? "Null");
         }
 
-        public static void Log(object message, Object context)
-        {
-            Log(message);
-        }
-
-        public static void LogFormat(string format, params object[] args)
-        {
-            Log(string.Format(format, args));
-        }
-
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine("Warning: " + (message ?? "Null"));
-        }
-
         public static void LogError(object message)
         {
             Console.WriteLine("Error: " + (message ?? "Null"));
@@ -672,15 +651,12 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width { get { return 1080; } }
-        public static int height { get { return 1920; } }
         public static int sleepTimeout { get; set; }
     }
 
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class QualitySettings

@@ -1,17 +1,11 @@
-// Stand-in for part of Unity's engine: textures, sprites, audio, animation and particles as plain
+// Plain stand-in for part of Unity's engine: textures, sprites, audio, animation and particles as
 // placeholders that keep their settings; nothing is drawn, played or emitted.
 using System;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Texture : Object
-    {
-        public virtual int width { get; protected set; }
-        public virtual int height { get; protected set; }
-    }
-
-    public class Texture2D : Texture
+    public class Texture2D : Object
     {
         public Texture2D(int width, int height)
         {
@@ -32,6 +26,8 @@ namespace UnityEngine
             }
         }
 
+        public int width { get; private set; }
+        public int height { get; private set; }
         internal byte[] bytes { get; private set; }
     }
 
@@ -41,16 +37,12 @@ namespace UnityEngine
         {
         }
 
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-
         /// <summary>
-        /// A blank sprite of the texture.
+        /// A blank sprite.
         /// </summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot };
+            return new Sprite();
         }
     }
 
@@ -60,16 +52,14 @@ namespace UnityEngine
         {
         }
 
-        public float length { get; private set; }
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, length = (float)lengthSamples / frequency };
+            return new AudioClip { name = name };
         }
     }
 
     /// <summary>
-    /// Keeps clip, volume and whether it was told to play; no sound is made.
+    /// Keeps clip and volume; no sound is made.
     /// </summary>
     public sealed class AudioSource : Behaviour
     {
@@ -77,20 +67,16 @@ namespace UnityEngine
         private AudioClip m_Clip;
         [SerializeField]
         private float m_Volume = 1;
-        private bool playing;
 
         public AudioClip clip { get { return m_Clip; } set { m_Clip = value; } }
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
-        public bool isPlaying { get { return playing; } }
 
         public void Play()
         {
-            playing = true;
         }
 
         public void Stop()
         {
-            playing = false;
         }
     }
 
@@ -115,13 +101,13 @@ namespace UnityEngine
 
     public sealed class AnimationState
     {
+        private readonly AnimationClip clip;
+
         internal AnimationState(AnimationClip clip)
         {
             this.clip = clip;
         }
 
-        public AnimationClip clip { get; private set; }
-        public string name { get { return clip.name; } }
         public float length { get { return clip.length; } }
     }
 
@@ -151,24 +137,11 @@ namespace UnityEngine
         public void CrossFade(string animation)
         {
         }
-
-        public bool Play(string animation)
-        {
-            return this[animation] != null;
-        }
     }
 
     public sealed class ParticleSystem : Component
     {
         public void Emit(int count)
-        {
-        }
-
-        public void Play()
-        {
-        }
-
-        public void Stop()
         {
         }
     }

@@ -1,5 +1,5 @@
-// Stand-in for part of Unity's engine: which fields its serializer keeps, how Instantiate copies a
-// hierarchy through them, and the JSON contract that fills an asset the same way.
+// Plain stand-in for part of Unity's engine: which fields its serializer keeps, how Instantiate
+// copies a hierarchy through them, and the JSON contract that fills an asset the same way.
 using System;
 using System.Collections;
 using System.Collections.Generic;

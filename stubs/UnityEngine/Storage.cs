@@ -1,4 +1,4 @@
-// Stand-in for part of Unity's engine: PlayerPrefs (kept in prefs.json under
+// Plain stand-in for part of Unity's engine: PlayerPrefs (kept in prefs.json under
 // persistentDataPath), Resources.Load from dataPath/Resources, TextAsset and ScriptableObject.
 using System;
 using System.Collections.Generic;
@@ -101,14 +101,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DeleteAll()
-        {
-            lock (gate)
-            {
-                store = new Store();
-            }
-        }
-
         public static void Save()
         {
             lock (gate)
@@ -180,14 +172,6 @@ namespace UnityEngine
     {
         private readonly byte[] data;
 
-        public TextAsset() : this(new byte[0])
-        {
-        }
-
-        public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text))
-        {
-        }
-
         internal TextAsset(byte[] data)
         {
             this.data = data;
@@ -205,20 +189,10 @@ namespace UnityEngine
                 }
             }
         }
-
-        public override string ToString()
-        {
-            return text;
-        }
     }
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-
         public static ScriptableObject CreateInstance(Type type)
         {
             return (ScriptableObject)Activator.CreateInstance(type, true);

@@ -1,6 +1,6 @@
-// Stand-in for part of Unity's engine: UnityEvent and UnityAction, and the UI components the game
-// uses (text, images, buttons, canvas groups, scroll views, layout groups, input fields, the
-// raycaster). Plain: they hold their state in serialized fields, nothing is drawn and no layout is
+// Plain stand-in for part of Unity's engine: UnityEvent and UnityAction, and the UI components the
+// game uses (text, images, buttons, canvas groups, scroll views, layout groups, input fields, the
+// raycaster). They hold their state in serialized fields; nothing is drawn and no layout is
 // computed. A tap is delivered by calling Button.onClick.Invoke().
 using System;
 using System.Collections.Generic;
@@ -12,8 +12,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
 
     public delegate void UnityAction<T0>(T0 arg0);
-
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     /// <summary>
     /// Only listeners added in code; a copied object's events start with none.
@@ -31,11 +29,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             calls.Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            calls.Remove(call);
         }
 
         public void RemoveAllListeners()
@@ -65,16 +58,6 @@ namespace UnityEngine.Events
             calls.Add(call);
         }
 
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            calls.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            calls.Clear();
-        }
-
         public void Invoke(T0 arg0)
         {
             foreach (var call in calls.ToArray())
@@ -100,12 +83,9 @@ namespace UnityEngine
         private float m_Alpha = 1;
         [SerializeField]
         private bool m_Interactable = true;
-        [SerializeField]
-        private bool m_BlocksRaycasts = true;
 
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool blocksRaycasts { get { return m_BlocksRaycasts; } set { m_BlocksRaycasts = value; } }
     }
 }
 
@@ -120,7 +100,6 @@ namespace UnityEngine.UI
 
         public Color color { get { return m_Color; } set { m_Color = value; } }
         public bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
-        public RectTransform rectTransform { get { return (RectTransform)transform; } }
     }
 
     public abstract class MaskableGraphic : Graphic
@@ -157,7 +136,6 @@ namespace UnityEngine.UI
         private Graphic m_TargetGraphic;
 
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
         public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
         public Animator animator { get { return GetComponent<Animator>(); } }
 
@@ -188,13 +166,6 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        [SerializeField]
-        private float m_Value;
-        [SerializeField]
-        private float m_Size = 0.2f;
-
-        public float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
-        public float size { get { return m_Size; } set { m_Size = Mathf.Clamp01(value); } }
     }
 
     public class InputField : Selectable
@@ -214,20 +185,18 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// The normalized positions are stored values (1 is the top, 0 the left); nothing scrolls.
+    /// The position is a stored value (1 is the top); nothing scrolls.
     /// </summary>
     public class ScrollRect : UIBehaviour
     {
         [SerializeField]
-        private RectTransform m_Content;
-        [SerializeField]
         private float m_VerticalNormalizedPosition = 1;
-        [SerializeField]
-        private float m_HorizontalNormalizedPosition;
 
-        public RectTransform content { get { return m_Content; } set { m_Content = value; } }
-        public float verticalNormalizedPosition { get { return m_VerticalNormalizedPosition; } set { m_VerticalNormalizedPosition = Mathf.Clamp01(value); } }
-        public float horizontalNormalizedPosition { get { return m_HorizontalNormalizedPosition; } set { m_HorizontalNormalizedPosition = Mathf.Clamp01(value); } }
+        public float verticalNormalizedPosition
+        {
+            get { return m_VerticalNormalizedPosition; }
+            set { m_VerticalNormalizedPosition = value; }
+        }
     }
 
     /// <summary>
@@ -239,10 +208,6 @@ namespace UnityEngine.UI
         private RectOffset m_Padding = new RectOffset();
 
         public RectOffset padding { get { return m_Padding; } set { m_Padding = value; } }
-
-        public virtual void CalculateLayoutInputHorizontal()
-        {
-        }
 
         public virtual void CalculateLayoutInputVertical()
         {
@@ -261,19 +226,8 @@ namespace UnityEngine.UI
     {
     }
 
-    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
-    {
-    }
-
     public class GridLayoutGroup : LayoutGroup
     {
-        [SerializeField]
-        private Vector2 m_CellSize = new Vector2(100, 100);
-        [SerializeField]
-        private Vector2 m_Spacing;
-
-        public Vector2 cellSize { get { return m_CellSize; } set { m_CellSize = value; } }
-        public Vector2 spacing { get { return m_Spacing; } set { m_Spacing = value; } }
     }
 
     public class GraphicRaycaster : UIBehaviour

@@ -1,6 +1,7 @@
-// Stand-in for part of Unity's engine: WWW, which makes the real HTTP request through the .NET web
-// stack (through the http_proxy setting when it is set; without it only to local addresses) and has
-// finished it when its constructor returns; and the UnityEngine.Networking namespace.
+// Plain stand-in for part of Unity's engine: WWW, which makes the real HTTP request through the
+// .NET web stack (through the http_proxy setting when it is set; without it only to local
+// addresses) and has finished it when its constructor returns; and the UnityEngine.Networking
+// namespace.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -21,13 +22,8 @@ namespace UnityEngine
         {
         }
 
-        public WWW(string url, byte[] postData) : this(url, postData, null)
-        {
-        }
-
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             bytes = new byte[0];
             error = string.Empty;
             responseHeaders = new Dictionary<string, string>();
@@ -109,7 +105,6 @@ namespace UnityEngine
             }
         }
 
-        public string url { get; private set; }
         public bool isDone { get; private set; }
         public string error { get; private set; }
         public byte[] bytes { get; private set; }
