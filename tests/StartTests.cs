@@ -1,0 +1,35 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The example host's jobs: start, the sound toggle, back and quit.
+/// </summary>
+public class StartTests : GameTest
+{
+    [Fact]
+    public void FirstStartListsPacksWithTutorialAndLaterStartKeepsCoins()
+    {
+        Start();
+        var screen = Screen;
+        Assert.Contains(Line("Canvas/Header/Coins", "100"), screen);
+        Assert.Contains(Line("Canvas/Header/Stars", "0"), screen);
+        Assert.Contains(Line(Pack(0) + "/State", "open"), screen);
+        Assert.Contains(Line(Pack(1) + "/Coin", "80"), screen);
+        Assert.Contains(Line(Pack(4) + "/Star", "1"), screen);
+        Assert.Contains(Line(Slides.TrimEnd('/'), "tutorial1-1"), screen);
+
+        Host.Wait(2.5f);
+        Tap(Slides + "Next");
+        Tap(Slides + "Next");
+        Tap(Slides + "Done");
+        Host.Wait(1);
+        Tap("Canvas/NewsBoard/Scroll/List/News(Clone)[1]/Button");
+
+        Start();
+        Host.Wait(2.5f);
+        screen = Screen;
+        Assert.Contains(Line("Canvas/Header/Coins", "150"), screen);
+        Assert.DoesNotContain("tutorial1", screen);
+    }
+}
