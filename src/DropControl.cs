@@ -142,6 +142,7 @@ public class DropControl : MonoBehaviour
 
     public void Reset()
     {
+        openButton = null;
         for (int i = 0; i < dropButton.Length; i++)
         {
             dropButton[i].GetGrid.padding = new RectOffset();

@@ -89,7 +89,8 @@ public abstract class GameTest : IDisposable
 
     protected void Tap(string path)
     {
-        Assert.Equal("tapped " + path, Host.Click(path));
+        var result = Host.Click(path);
+        Assert.True(result == "tapped " + path, result);
     }
 
     protected string Screen
