@@ -32,4 +32,58 @@ public class StartTests : GameTest
         Assert.Contains(Line("Canvas/Header/Coins", "150"), screen);
         Assert.DoesNotContain("tutorial1", screen);
     }
+
+    [Fact]
+    public void SoundToggleIsRememberedAcrossStarts()
+    {
+        StartPlaying();
+        Tap("Canvas/MainMenu/Gift");
+        Host.Wait(1);
+        Tap("Canvas/UserPanel/Commit");
+        Host.Wait(1);
+        Assert.Contains(Line("Canvas/MainMenu/Sound", "sound-on"), Screen);
+        Tap("Canvas/MainMenu/Sound");
+        Assert.Contains(Line("Canvas/MainMenu/Sound", "sound-off"), Screen);
+
+        Start();
+        Assert.Contains(Line("Canvas/MainMenu/Sound", "sound-off"), Screen);
+        Host.Wait(2.5f);
+        Tap("Canvas/NewsBoard/Close");
+        Tap("Canvas/MainMenu/Sound");
+        Assert.Contains(Line("Canvas/MainMenu/Sound", "sound-on"), Screen);
+    }
+
+    [Fact]
+    public void EscapeStepsBackFromEachScreenAndQuitAsksFirst()
+    {
+        StartPlaying();
+        OpenTable(Pack(0), 0);
+        Tap("Canvas/Gameplay/HintButton");
+        Host.Wait(1);
+        Host.Key("escape");
+        Host.Wait(1);
+        Assert.Contains("button Canvas/Gameplay/HintButton", Screen);
+        Tap("Canvas/Header/AddCoin");
+        Host.Wait(1);
+        Host.Key("escape");
+        Host.Wait(1);
+        Assert.Contains("button Canvas/Gameplay/HintButton", Screen);
+        Host.Key("escape");
+        Host.Wait(1);
+        Assert.Contains("button " + TableButton(0), Screen);
+        Host.Key("escape");
+        Host.Wait(1);
+        Assert.Contains("button " + Pack(0), Screen);
+
+        Host.Key("escape");
+        Host.Wait(1);
+        Tap(Popup + "No");
+        Host.Wait(1);
+        Assert.DoesNotContain(Popup, Screen);
+        Assert.False(Host.Ended);
+        Host.Key("escape");
+        Host.Wait(1);
+        Tap(Popup + "Yes");
+        Assert.True(Host.Ended);
+    }
 }
