@@ -14,6 +14,19 @@ public class GameplayTests : GameTest
         return Fa(string.Format("  {1}{0}", "حرف", count));
     }
 
+    /// <summary>
+    /// Opens the hint screen and takes hint 1, 2 or 3 for the question.
+    /// </summary>
+    private void ChooseHint(int question, int hint)
+    {
+        Tap("Canvas/Gameplay/HintButton");
+        Host.Wait(1);
+        Tap(Hints + "[" + question + "]/Clue");
+        Host.Wait(1);
+        Tap(Hints + "[" + question + "]/Options/Hint" + hint);
+        Host.Wait(1);
+    }
+
     private static int Count(string screen, string pattern)
     {
         return Regex.Matches(screen, pattern).Count;
@@ -97,29 +110,14 @@ public class GameplayTests : GameTest
         StartPlaying();
         OpenTable(Pack(0), 0);
         var answer = Tables[PackTables(0)[0]].questionData[0].Answer;
-        Tap("Canvas/Gameplay/HintButton");
-        Host.Wait(1);
-        Tap(Hints + "[0]/Clue");
-        Host.Wait(1);
-        Tap(Hints + "[0]/Options/Hint1");
-        Host.Wait(1);
+        ChooseHint(0, 1);
         Assert.Equal(80, Coins);
         Assert.Contains(Line("Canvas/Gameplay/Answer/Hint", "- - - - " + answer[0]), Screen);
 
-        Tap("Canvas/Gameplay/HintButton");
-        Host.Wait(1);
-        Tap(Hints + "[0]/Clue");
-        Host.Wait(1);
-        Tap(Hints + "[0]/Options/Hint1");
-        Host.Wait(1);
+        ChooseHint(0, 1);
         Assert.Equal(80, Coins);
 
-        Tap("Canvas/Gameplay/HintButton");
-        Host.Wait(1);
-        Tap(Hints + "[1]/Clue");
-        Host.Wait(1);
-        Tap(Hints + "[1]/Options/Hint3");
-        Host.Wait(1);
+        ChooseHint(1, 3);
         Assert.Equal(0, Coins);
 
         Tap("Canvas/Gameplay/HintButton");
@@ -139,12 +137,7 @@ public class GameplayTests : GameTest
         StartPlaying();
         OpenTable(Pack(0), 0);
         var answers = Tables[PackTables(0)[0]].questionData.Select(question => question.Answer).ToArray();
-        Tap("Canvas/Gameplay/HintButton");
-        Host.Wait(1);
-        Tap(Hints + "[1]/Clue");
-        Host.Wait(1);
-        Tap(Hints + "[1]/Options/Hint1");
-        Host.Wait(1);
+        ChooseHint(1, 1);
         Answer(AnswerKeys(0, 0)[0]);
         Host.Wait(1);
 
@@ -154,12 +147,7 @@ public class GameplayTests : GameTest
         Assert.Contains(Line(Question(0) + "/Answer", LetterCount(answers[0].Length)), screen);
         Assert.Equal(20, Count(screen, @"button Canvas/Gameplay/Keyboard/Key"));
 
-        Tap("Canvas/Gameplay/HintButton");
-        Host.Wait(1);
-        Tap(Hints + "[1]/Clue");
-        Host.Wait(1);
-        Tap(Hints + "[1]/Options/Hint1");
-        Host.Wait(1);
+        ChooseHint(1, 1);
         Assert.Equal(80, Coins);
     }
 }
