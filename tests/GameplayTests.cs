@@ -93,6 +93,8 @@ public class GameplayTests : GameTest
         Host.Wait(3);
         screen = Screen;
         Assert.Contains(Line("Canvas/MainMenu/Tabs/Solved/Content/CategoryButton(Clone)/State", "complete"), screen);
+        Assert.Contains(Line("Canvas/MainMenu/Tabs/Solved/Content/CategoryButton(Clone)/Progress",
+            Fa("حل شده") + " 2/" + Fa("جدول") + " 2"), screen);
         Assert.Contains(Line("Canvas/Header/Stars", "2"), screen);
         Assert.DoesNotContain("tutorial3", screen);
 
