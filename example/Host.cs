@@ -98,7 +98,7 @@ public class Host
     {
         var target = Find(path);
         var button = target == null ? null : target.GetComponent<Button>();
-        var miss = Unreachable(target, button);
+        var miss = Unreachable(target, button, DrawOrder());
         if (miss != null)
         {
             return string.Format("tap missed {0}: {1}", path, miss);
@@ -127,7 +127,7 @@ public class Host
 
     public void Key(string key)
     {
-        EngineHost.PressKey(key == "escape" ? KeyCode.Escape : (KeyCode)Enum.Parse(typeof(KeyCode), key, true));
+        EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), key, true));
         EngineHost.Frame();
     }
 
@@ -137,7 +137,8 @@ public class Host
     public string Screen()
     {
         var lines = new List<string>();
-        foreach (var go in DrawOrder().Where(Shown))
+        var order = DrawOrder();
+        foreach (var go in order.Where(Shown))
         {
             var path = PathOf(go);
             var text = go.GetComponent<Text>();
@@ -156,7 +157,7 @@ public class Host
                 lines.Add(string.Format("input  {0}: {1}", path, field.text));
             }
             var button = go.GetComponent<Button>();
-            if (button != null && Unreachable(go, button) == null)
+            if (button != null && Unreachable(go, button, order) == null)
             {
                 lines.Add("button " + path);
             }
@@ -164,7 +165,7 @@ public class Host
         return string.Join(Environment.NewLine, lines);
     }
 
-    private string Unreachable(GameObject target, Button button)
+    private string Unreachable(GameObject target, Button button, List<GameObject> order)
     {
         if (button == null)
         {
@@ -182,7 +183,6 @@ public class Host
         {
             return "not interactable";
         }
-        var order = DrawOrder();
         int index = order.IndexOf(target);
         foreach (var blocker in Scene.Blockers)
         {
