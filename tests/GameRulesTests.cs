@@ -56,12 +56,7 @@ public class GameRulesTests : GameTest
         var persian = Tables[PackTables(0)[0]].questionData[0].Answer;
 
         OpenTable(Unsolved + "CategoryButton(Clone)[3]", 0);
-        Tap("Canvas/Gameplay/HintButton");
-        Host.Wait(1);
-        Tap("Canvas/Hint/Scroll/Questions/HintRow(Clone)[0]/Clue");
-        Host.Wait(1);
-        Tap("Canvas/Hint/Scroll/Questions/HintRow(Clone)[0]/Options/Hint2");
-        Host.Wait(1);
+        ChooseHint(0, 2);
         Assert.Contains("Canvas/Gameplay/Answer/Hint: " + english[0] + " " + english[1] + " - ", Screen);
         Host.Key("escape");
         Host.Wait(1);
@@ -69,12 +64,7 @@ public class GameRulesTests : GameTest
         Host.Wait(1);
 
         OpenTable(Pack(0), 0);
-        Tap("Canvas/Gameplay/HintButton");
-        Host.Wait(1);
-        Tap("Canvas/Hint/Scroll/Questions/HintRow(Clone)[0]/Clue");
-        Host.Wait(1);
-        Tap("Canvas/Hint/Scroll/Questions/HintRow(Clone)[0]/Options/Hint3");
-        Host.Wait(1);
+        ChooseHint(0, 3);
         var reversed = persian.ToCharArray();
         Array.Reverse(reversed);
         Assert.Contains("Canvas/Gameplay/Answer/Hint: " + string.Join(" ", reversed) + " ", Screen);

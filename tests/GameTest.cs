@@ -17,6 +17,7 @@ public abstract class GameTest : IDisposable
     protected const string Slides = "Canvas/Slides/SlideMenu/";
     protected const string Unsolved = "Canvas/MainMenu/Tabs/Unsolved/Content/";
     protected const string Popup = "Canvas/Popup/";
+    protected const string Hints = "Canvas/Hint/Scroll/Questions/HintRow(Clone)";
 
     protected static readonly string Repo = FindRepo();
     protected static GameServer Server;
@@ -224,6 +225,19 @@ public abstract class GameTest : IDisposable
             Tap(Slides + "Next");
             Host.Wait(1);
         }
+    }
+
+    /// <summary>
+    /// Opens the hint screen and takes hint 1, 2 or 3 for the question.
+    /// </summary>
+    protected void ChooseHint(int question, int hint)
+    {
+        Tap("Canvas/Gameplay/HintButton");
+        Host.Wait(1);
+        Tap(Hints + "[" + question + "]/Clue");
+        Host.Wait(1);
+        Tap(Hints + "[" + question + "]/Options/Hint" + hint);
+        Host.Wait(1);
     }
 
     /// <summary>

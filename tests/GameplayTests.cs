@@ -7,24 +7,9 @@ using Xunit;
 /// </summary>
 public class GameplayTests : GameTest
 {
-    private const string Hints = "Canvas/Hint/Scroll/Questions/HintRow(Clone)";
-
     private string LetterCount(int count)
     {
         return Fa(string.Format("  {1}{0}", "حرف", count));
-    }
-
-    /// <summary>
-    /// Opens the hint screen and takes hint 1, 2 or 3 for the question.
-    /// </summary>
-    private void ChooseHint(int question, int hint)
-    {
-        Tap("Canvas/Gameplay/HintButton");
-        Host.Wait(1);
-        Tap(Hints + "[" + question + "]/Clue");
-        Host.Wait(1);
-        Tap(Hints + "[" + question + "]/Options/Hint" + hint);
-        Host.Wait(1);
     }
 
     private static int Count(string screen, string pattern)
@@ -47,8 +32,8 @@ public class GameplayTests : GameTest
         // A wrong word, then one too long for the field: nothing is solved, the refused key stays.
         Answer(new[] { keys[1][0], keys[0][1] });
         Assert.DoesNotContain("button " + KeyButton(keys[1][0]), Screen);
-        var refused = keys.Skip(1).SelectMany(question => question).Where(key => key != keys[1][0])
-            .First(key => Host.Click(KeyButton(key)) == "tapped " + KeyButton(key) && Screen.Contains("button " + KeyButton(key)));
+        Assert.Contains(keys.Skip(1).SelectMany(question => question).Where(key => key != keys[1][0]),
+            key => Host.Click(KeyButton(key)) == "tapped " + KeyButton(key) && Screen.Contains("button " + KeyButton(key)));
         Assert.DoesNotContain(Question(1) + "/Answer: " + Fa(answers[1]), Screen);
         Tap("Canvas/Gameplay/Clear");
         screen = Screen;
