@@ -666,6 +666,7 @@ public class GameManager : MonoBehaviour
         _gamePlay.reward.Stop();
         StartCoroutine(MainData.FadeOut(fadeSpeed, _gamePlay.group));
         SoundManager.Ins.PlayMainMusic();
+        RefreshHUD();
         LoadMainMenu();
     }
 

@@ -149,6 +149,7 @@ public class UserManager : MonoBehaviour
             commitButton.onClick.AddListener(() =>
             {
                 OnCommit.Invoke();
+                Activation = false;
                 MainData.AddCoin(giftCount + 150);
                 MainData.UseGift();
                 GameManager.Ins.RefreshHUD();

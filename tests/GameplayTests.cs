@@ -88,7 +88,9 @@ public class GameplayTests : GameTest
         OpenTable(Pack(2), 0);
         CompleteTable(3, 0);
         Host.Wait(3);
-        Assert.Contains("tutorial3", Screen);
+        screen = Screen;
+        Assert.Contains("tutorial3", screen);
+        Assert.Contains(Line("Canvas/Header/Coins", Coins.ToString()), screen);
     }
 
     [Fact]

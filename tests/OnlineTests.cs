@@ -152,6 +152,11 @@ public class OnlineTests : GameTest
         CompleteTable(1, 0);
         Host.Wait(3);
         Assert.Contains(Line(User + "Message", Rate), Screen);
+        var coins = Coins;
+        Tap(User + "Commit");
+        Assert.Equal(coins + 500, Coins);
+        Assert.NotEqual("tapped " + User + "Commit", Host.Click(User + "Commit"));
+        Assert.Equal(coins + 500, Coins);
     }
 
     [Fact]
