@@ -47,9 +47,11 @@ public class Gameplay : MonoBehaviour
     private string[] clue;
     private string[] bakedAnswer;
     /// <summary>
-    /// The table's saved question flags (the same array SaveSolvedQuestion writes to).
+    /// The table's saved question flags (the same array SaveSolvedQuestion writes to), or fresh
+    /// ones while a complete table is replayed: its save stays complete, so it counts once.
     /// </summary>
     private bool[] solveState;
+    private bool replayOfComplete;
 
     public bool Activation
     {
@@ -118,6 +120,7 @@ public class Gameplay : MonoBehaviour
 
         this.tableId = tableId;
         this.solveState = solveState;
+        replayOfComplete = false;
 
         int length = table.questionData.Length;
         answer = new string[length];
@@ -201,7 +204,12 @@ public class Gameplay : MonoBehaviour
         hintManager.DisableHint(questionId);
         SoundManager.Ins.PlayCompleteWord();
 
-        if (IsComplete)
+        if (IsComplete && replayOfComplete)
+        {
+            reward.ShowJustSmile();
+            StartCoroutine(GameManager.Ins.BackToTableList(6));
+        }
+        else if (IsComplete)
         {
             int pastCoin = MainData.GetCoinCount;
             int giftCoin = GameManager.Ins.AfterCompeletTable();
@@ -221,19 +229,30 @@ public class Gameplay : MonoBehaviour
     }
 
     /// <summary>
-    /// Empties the table's progress but keeps its bought hints.
+    /// Empties the table's progress but keeps its bought hints. A complete table is replayed
+    /// without touching its save.
     /// </summary>
     private void OnReplayClick()
     {
         SoundManager.Ins.PlayClick();
+        // A pending return after the reward ends here, as it does on Back.
+        StopAllCoroutines();
 
         var tableSave = GameManager.LoadTableSaveGame(tableId);
-        tableSave.Reset();
-        DataStore.SaveData(GameManager.saveData, "GameData");
-        // Reset replaced the question array, so the new one is followed from here.
-        solveState = tableSave.questionState;
+        replayOfComplete = replayOfComplete || IsComplete;
+        if (replayOfComplete)
+        {
+            solveState = new bool[solveState.Length];
+        }
+        else
+        {
+            tableSave.Reset();
+            DataStore.SaveData(GameManager.saveData, "GameData");
+            // Reset replaced the question array, so the new one is followed from here.
+            solveState = tableSave.questionState;
+        }
 
-        reward.Stop();
+        StopRewardProcess();
         reward.Activation = false;
         inputAnswer.ResetAnswer();
         keyboard.ResetButtons();

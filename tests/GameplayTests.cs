@@ -138,5 +138,38 @@ public class GameplayTests : GameTest
 
         ChooseHint(1, 1);
         Assert.Equal(80, Coins);
+
+        // Replay on the reward screen ends the pending return; a complete table replayed and
+        // solved again counts for its pack once, also after a replay left half done and a new start.
+        foreach (var keys in AnswerKeys(0, 0))
+        {
+            Answer(keys);
+        }
+        Host.Wait(1);
+        Tap("Canvas/Gameplay/Replay");
+        Host.Wait(7);
+        screen = Screen;
+        Assert.Contains("button Canvas/Gameplay/Replay", screen);
+        Assert.Contains(Line("Canvas/Header/Coins", "100"), screen);
+        CompleteTable(0, 0);
+        Assert.Equal(100, Coins);
+        Assert.Contains(Line("Canvas/Header/Stars", "1"), Screen);
+        Tap(TableButton(0));
+        Host.Wait(1);
+        Tap("Canvas/Gameplay/Replay");
+        Host.Wait(1);
+        Answer(AnswerKeys(0, 0)[0]);
+        Host.Wait(1);
+
+        Start();
+        Host.Wait(2.5f);
+        Tap("Canvas/NewsBoard/Close");
+        Host.Wait(1);
+        screen = Screen;
+        Assert.Contains(Line("Canvas/Header/Stars", "1"), screen);
+        Assert.Contains(Line(Pack(0) + "/Progress", Fa("حل شده") + " 1/" + Fa("جدول") + " 2"), screen);
+        Tap(Pack(0));
+        Host.Wait(1);
+        Assert.Contains(Line(TableButton(0) + "/Complete", "complete"), Screen);
     }
 }
