@@ -51,10 +51,10 @@ public static class Scene
         Set(game, "leaderBorad", BuildLeaderBoard(root));
         Set(game, "header", BuildHeader(root));
         Set(game, "ignorePanel", Blocker(Panel(root, "IgnorePanel")));
-        game.popupMenu = BuildPopup(root);
         Set(game, "userManager", BuildUserPanel(root));
         Set(game, "notifyPanel", BuildNotification(root));
         Set(game, "boardManager", BuildNewsBoard(root));
+        game.popupMenu = BuildPopup(root);
         Set(game, "slideManager", BuildSlides(root));
 
         foreach (var back in Canvas.GetComponentsInChildren<Button>(true))
@@ -217,7 +217,7 @@ public static class Scene
 
     static PurchaseManager BuildPurchase(Transform root)
     {
-        var panel = Panel(root, "Purchase");
+        var panel = Blocker(Panel(root, "Purchase"));
         panel.AddComponent<CanvasGroup>();
         var purchase = panel.AddComponent<PurchaseManager>();
         purchase.log = Label(panel.transform, "Log", string.Empty);

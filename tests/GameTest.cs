@@ -74,9 +74,9 @@ public abstract class GameTest : IDisposable
     }
 
     /// <summary>
-    /// A first start, past the first tutorial and the news board.
+    /// A first start, past the first tutorial, to the news board.
     /// </summary>
-    protected void StartPlaying()
+    protected void StartToNewsBoard()
     {
         Start();
         Host.Wait(2.5f);
@@ -84,6 +84,14 @@ public abstract class GameTest : IDisposable
         Tap(Slides + "Next");
         Tap(Slides + "Done");
         Host.Wait(1);
+    }
+
+    /// <summary>
+    /// A first start, past the first tutorial and the news board.
+    /// </summary>
+    protected void StartPlaying()
+    {
+        StartToNewsBoard();
         Tap("Canvas/NewsBoard/Close");
         Host.Wait(1);
     }

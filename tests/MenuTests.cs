@@ -84,10 +84,9 @@ public class MenuTests : GameTest
     public void ShopListsCoinPacksBillingAnswersUnpaidAndBackReturns()
     {
         StartPlaying();
-        Tap(Pack(0));
-        Host.Wait(1);
         Tap("Canvas/Header/AddCoin");
         Host.Wait(1);
+        Assert.Equal("tap missed " + Pack(0) + ": covered by Canvas/Purchase", Host.Click(Pack(0)));
         var screen = Screen;
         Assert.Contains(Line("Canvas/Purchase/Pack4/Amount", "1500"), screen);
         Assert.Contains(Line("Canvas/Purchase/Pack4/Cost", Fa("تومان") + " 9000"), screen);
@@ -103,7 +102,7 @@ public class MenuTests : GameTest
 
         Tap("Canvas/Purchase/Back");
         Host.Wait(1);
-        Assert.Contains("button " + TableButton(0), Screen);
+        Assert.Contains("button " + Pack(0), Screen);
     }
 
     [Fact]

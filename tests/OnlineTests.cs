@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using Soomla.Store;
 using UnityEngine;
 using Xunit;
@@ -33,7 +34,7 @@ public class OnlineTests : GameTest
         Host.Wait(1);
         var screen = Screen;
         var week = "Canvas/LeaderBoard/Week/Player List/";
-        Assert.Contains("/Name: " + name + " .", screen);
+        Assert.Single(Regex.Matches(screen, "/Name: " + name));
         Assert.Contains("/Avatar: player", screen);
         Assert.DoesNotContain("Canvas/LeaderBoard/AllTime/", screen);
 

@@ -56,7 +56,14 @@ public class StartTests : GameTest
     [Fact]
     public void EscapeStepsBackFromEachScreenAndQuitAsksFirst()
     {
-        StartPlaying();
+        // On a first start the quit prompt comes above the news board.
+        StartToNewsBoard();
+        Host.Key("escape");
+        Host.Wait(1);
+        Tap(Popup + "No");
+        Host.Wait(1);
+        Tap("Canvas/NewsBoard/Close");
+        Host.Wait(1);
         OpenTable(Pack(0), 0);
         Tap("Canvas/Gameplay/HintButton");
         Host.Wait(1);

@@ -432,7 +432,7 @@ public class GameServer
         return new Board
         {
             topusers = rows.Take(count).Select(r => r.row).ToArray(),
-            userposition = rows.Where(r => r.id == userId).Select(r => r.row).ToArray(),
+            userposition = rows.Skip(count).Where(r => r.id == userId).Select(r => r.row).ToArray(),
         };
     }
 

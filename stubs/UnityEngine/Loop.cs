@@ -108,7 +108,7 @@ namespace UnityEngine
         /// <summary>
         /// One frame: pending Starts; one fixed step (WaitForFixedUpdate); Update; coroutines
         /// waiting on null, WaitForSeconds (game time) or a CustomYieldInstruction such as WWW;
-        /// WaitForEndOfFrame; then Time.time moves on by Time.deltaTime. A coroutine waiting on
+        /// WaitForEndOfFrame; then game time moves on by Time.deltaTime. A coroutine waiting on
         /// another resumes as soon as that one ends.
         /// </summary>
         public static void Frame()
@@ -529,20 +529,9 @@ namespace UnityEngine
     {
     }
 
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
         public abstract bool keepWaiting { get; }
-
-        public object Current { get { return null; } }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public void Reset()
-        {
-        }
     }
 
     /// <summary>
@@ -550,7 +539,6 @@ namespace UnityEngine
     /// </summary>
     public static class Time
     {
-        public static float time { get { return (float)EngineHost.Now; } }
         public static float deltaTime { get { return 0.02f; } }
         public static float fixedDeltaTime { get { return 0.02f; } }
     }
@@ -565,7 +553,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27
     }
 

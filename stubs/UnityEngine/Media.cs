@@ -18,7 +18,6 @@ namespace UnityEngine
         /// </summary>
         internal Texture2D(byte[] data) : this(8, 8)
         {
-            bytes = data;
             if (data.Length >= 24 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
             {
                 width = (data[16] << 24) | (data[17] << 16) | (data[18] << 8) | data[19];
@@ -28,7 +27,6 @@ namespace UnityEngine
 
         public int width { get; private set; }
         public int height { get; private set; }
-        internal byte[] bytes { get; private set; }
     }
 
     public sealed class Sprite : Object

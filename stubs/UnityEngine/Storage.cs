@@ -178,17 +178,6 @@ namespace UnityEngine
         }
 
         public byte[] bytes { get { return data; } }
-
-        public string text
-        {
-            get
-            {
-                using (var reader = new StreamReader(new MemoryStream(data), Encoding.UTF8, true))
-                {
-                    return reader.ReadToEnd();
-                }
-            }
-        }
     }
 
     public class ScriptableObject : Object
