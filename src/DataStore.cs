@@ -372,7 +372,7 @@ public class DataStore {
         if (File.Exists(path))
         {
             File.Delete(path);
-            File.Delete(path + ".txt");
+            File.Delete(path + ".meta");
         }
         using (FileStream stream = File.Create(path))
         {
@@ -745,6 +745,7 @@ public class DataStore {
                 formatter.Serialize(stream, metaGroup2);
             }
         }
+        success = true;
 
         return success;
     }
@@ -786,7 +787,7 @@ public class DataStore {
     {
         bool result = false;
         // read meta
-        if (File.Exists(MetaGroupPath))
+        if (IsMetaGroup2Exist)
         {
             GamepalyData.MetaGroup2 meta = LoadMetaGroup2();
             result = meta.RemoveGroupMember(catName, tableId);
@@ -820,7 +821,7 @@ public class DataStore {
 
     public static void SavePriceTableToText(string[] list)
     {
-        string path = string.Format("{0}/Resources/tableTextList.txt", Application.dataPath);
+        string path = string.Format("{0}/Resources/priceTableTextList.txt", Application.dataPath);
 
         using (TextWriter wr = File.CreateText(path))
         {
@@ -910,9 +911,10 @@ public sealed class MinHeap
                 return false;
             list[itemIndex] = list[Count - 1];
             list.RemoveAt(Count - 1);
-            if (list.Count > 0 && itemIndex < list.Count - 1)
+            if (list.Count > 0 && itemIndex < list.Count)
             {
                 SortChildrent(itemIndex);
+                SortParents(itemIndex);
             }
             return true;
         }
@@ -942,7 +944,7 @@ public sealed class MinHeap
 
     private void SortParents(int index)
     {
-        int lastInsert = list[index - 1];
+        int lastInsert = list[index];
         for (; index > 0 && list[(index - 1) / 2] > lastInsert; index = (index - 1) / 2)
         {
             list[index] = list[(index - 1) / 2];

@@ -341,8 +341,8 @@ public class MainData : MonoBehaviour
     }
 
     /// <summary>
-    /// Recounts completed tables per pack against the MetaGroup resource. Any difference from the
-    /// stored star count is then granted as stars, plus 10 coins per star.
+    /// Recounts completed tables per pack against the MetaGroup resource. Stars missing from the
+    /// stored count are then granted, plus 10 coins per star; stars above it are taken back.
     /// </summary>
     private void FixPackSave(GamepalyData.PackData[] packData, GamepalyData.SaveGame save)
     {
@@ -360,14 +360,17 @@ public class MainData : MonoBehaviour
         }
 
         var primaryStarCount = GetStarCount;
-        // Mathf.Abs makes this a grant even when the stored stars exceed the recount. For example,
-        // complete 12 with stored 15 still adds 3 stars and 30 coins.
-        var secondaryStarCount = Mathf.Abs(complete - primaryStarCount);
+        // For example, complete 12 with stored 15 takes back 3 stars.
+        var secondaryStarCount = complete - primaryStarCount;
 
         if (secondaryStarCount > 0)
         {
             AddStar(secondaryStarCount);
             AddCoin(secondaryStarCount * 10);
+        }
+        else if (secondaryStarCount < 0)
+        {
+            RemoveStar(-secondaryStarCount);
         }
     }
 
@@ -536,13 +539,13 @@ public class MainData : MonoBehaviour
     #region coroutine methods
     /// <summary>
     /// Starts the action on a thread-pool thread, waits joinAfter seconds, then blocks the main
-    /// thread until the action finishes.
+    /// thread until the action finishes; an exception it threw is thrown here.
     /// </summary>
     public static IEnumerator IAsyncAction(float joinAfter, Action action)
     {
         IAsyncResult result = action.BeginInvoke(null, null);
         yield return new WaitForSeconds(joinAfter);
-        result.AsyncWaitHandle.WaitOne();
+        action.EndInvoke(result);
     }
 
     /// <summary>
@@ -552,7 +555,7 @@ public class MainData : MonoBehaviour
     {
         IAsyncResult result = action.BeginInvoke(null, null);
         yield return new WaitForSeconds(joinAfter);
-        result.AsyncWaitHandle.WaitOne();
+        action.EndInvoke(result);
         onDone();
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using GamepalyData;
 using UnityEngine;
@@ -143,5 +144,24 @@ public class DataRulesTests : GameTest
         Assert.False(heap.Remove(5));
         Assert.Equal(new[] { 1, 2, 7, 8, 9 }, Enumerable.Range(0, 5).Select(i => heap.Pop()));
         Assert.Equal(int.MinValue, heap.Pop());
+
+        foreach (var item in new[] { 1, 4, 2, 5, 6, 7, 3 })
+        {
+            heap.Push(item);
+        }
+        Assert.True(heap.Remove(5));
+        Assert.Equal(new[] { 1, 2, 3, 4, 6, 7 }, Enumerable.Range(0, 6).Select(i => heap.Pop()));
+    }
+
+    [Fact]
+    public void MetaGroup2IsSavedAndAMemberIsDeletedFromIt()
+    {
+        Directory.CreateDirectory(DataStore.DataPath + "/Data");
+        var meta = new MetaGroup2();
+        meta.GetGroup("p").Push(4);
+        meta.GetGroup("p").Push(9);
+        Assert.True(DataStore.SaveMetaGroup2(meta));
+        Assert.True(DataStore.DeleteMetaGroupMember2("p", 4));
+        Assert.Equal(new[] { 9 }, DataStore.LoadMetaGroup2().TryGetGroup("p").ToArray());
     }
 }
