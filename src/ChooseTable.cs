@@ -110,10 +110,9 @@ public class ChooseTable : MonoBehaviour
             }
             else
             {
-                // Buttons created here are parented to this object, not to the grid.
                 element = Instantiate(tableList[0]).GetComponent<TableButton>();
                 element.Initialize();
-                element.transform.SetParent(transform, false);
+                element.transform.SetParent(grid.transform, false);
                 tableList.Add(element);
             }
 

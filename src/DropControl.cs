@@ -142,6 +142,7 @@ public class DropControl : MonoBehaviour
 
     public void Reset()
     {
+        StopAllCoroutines();
         openButton = null;
         for (int i = 0; i < dropButton.Length; i++)
         {
@@ -152,10 +153,9 @@ public class DropControl : MonoBehaviour
 
     public void EnabledAllButtons()
     {
-        // Matches GetBottomScroll for 7 rows, which gives -320.
-        counter = 7;
+        counter = dropButton.Length;
         dropRect.offsetMax = new Vector2(0, 0);
-        dropRect.offsetMin = new Vector2(0, -320);
+        dropRect.offsetMin = new Vector2(0, GetBottomScroll());
         for (int i = 0; i < dropButton.Length; i++)
         {
             dropButton[i].Activation = true;

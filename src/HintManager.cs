@@ -36,7 +36,7 @@ public class HintManager : MonoBehaviour {
             hintOptionMenu.spacing = 0;
             hintOptionMenu.gameObject.SetActive(false);
             dropControl.Reset();
-            GetComponentInChildren<ScrollRect>().verticalNormalizedPosition = 1;
+            GetComponentInChildren<ScrollRect>(true).verticalNormalizedPosition = 1;
         }
     }
 

@@ -145,8 +145,8 @@ public class LeaderBoard : MonoBehaviour
     {
         SoundManager.Ins.PlayClick();
         lastOpenTab = clickedTab;
-        board[clickedTab].SetActivation(true, tabOnSprit, textOnColor);
         board[openTab].SetActivation(false, tabOffSprit, textOffColor);
+        board[clickedTab].SetActivation(true, tabOnSprit, textOnColor);
     }
 
     public void ResetTabs()

@@ -51,16 +51,16 @@ public class SlideMenu : MonoBehaviour
         showSprite = sprite;
         slideCounter = 0;
         background.sprite = showSprite[slideCounter];
-        nextButton.gameObject.SetActive(true);
+        nextButton.gameObject.SetActive(showSprite.Length > 1);
         nextButton.onClick.AddListener(OnNext);
 
-		nextAssistor.gameObject.SetActive(true);
+		nextAssistor.gameObject.SetActive(showSprite.Length > 1);
         nextAssistor.onClick.AddListener(OnNext);
 
 		backButton.gameObject.SetActive(false);
         backButton.onClick.AddListener(OnBack);
 
-		finalButton.gameObject.SetActive(false);
+		finalButton.gameObject.SetActive(showSprite.Length == 1);
 
 
 		onDone += OnDone;

@@ -102,6 +102,7 @@ public class GameplayTests : GameTest
         ChooseHint(0, 1);
         Assert.Equal(80, Coins);
         Assert.Contains(Line("Canvas/Gameplay/Answer/Hint", "- - - - " + answer[0]), Screen);
+        GameManager.Ins._gamePlay.hintManager.Activation = false;
 
         ChooseHint(0, 1);
         Assert.Equal(80, Coins);

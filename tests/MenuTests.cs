@@ -1,3 +1,4 @@
+using System.Linq;
 using Soomla.Store;
 using Xunit;
 
@@ -75,6 +76,11 @@ public class MenuTests : GameTest
         Assert.DoesNotContain("tutorial2", Screen);
         Tap("Canvas/Gameplay/Back");
         Host.Wait(1);
+
+        int chosen = 0;
+        GameManager.Ins.chooseMenu.SetData(null, 0, Enumerable.Range(1, 26).ToArray(), new int[26], (id, number) => chosen = id);
+        Tap("Canvas/ChooseTable/Grid/TableButton(Clone)(Clone)");
+        Assert.Equal(26, chosen);
         Tap("Canvas/ChooseTable/Back");
         Host.Wait(1);
         Assert.Contains("button " + Pack(0), Screen);

@@ -32,6 +32,7 @@ public class OnlineTests : GameTest
         Host.Type(User + "Name", name);
         Tap(User + "Commit");
         Host.Wait(1);
+        Tap("Canvas/LeaderBoard/WeekTab");
         var screen = Screen;
         var week = "Canvas/LeaderBoard/Week/Player List/";
         Assert.Single(Regex.Matches(screen, "/Name: " + name));
