@@ -173,12 +173,13 @@ public class NewPanel : MonoBehaviour
         WWW downloader = new WWW(url);
         yield return downloader;
         var texture = downloader.texture;
+        downloader.Dispose();
 
-        // A fixed 900x250 rect from the texture origin. Sprite.Create throws if the downloaded
-        // texture is smaller.
+        // A 900x250 rect from the texture origin, cut down to a smaller texture (a failed download
+        // gives the engine's small error texture).
         const int mX = 900;
         const int mY = 250;
-        var rect = new Rect(0, 0, mX, mY);
+        var rect = new Rect(0, 0, Mathf.Min(mX, texture.width), Mathf.Min(mY, texture.height));
         var T = Sprite.Create(texture, rect, new Vector2(0.5f, 0.5f));
 
         SetBillboardTexture(imageBillboard, T);

@@ -75,7 +75,7 @@ public class NewsBoardManager : MonoBehaviour
     }
     /// <summary>
     /// poolSize caps how many items one check can show. Every filled slot increments newCounter,
-    /// which must stay below poolSize.
+    /// and presents past the last slot are not shown.
     /// </summary>
     public void Initilize(GameObject newPrefab, int poolSize)
     {
@@ -144,7 +144,8 @@ public class NewsBoardManager : MonoBehaviour
         // The check succeeds only if the request finished in time and reported no error.
         if (isSuccess && string.IsNullOrEmpty(connector.error))
         {
-            // Activation is set before parsing. The catch hides the board again on bad data.
+            // Activation is set before parsing. The catch hides the board again on bad data, and so
+            // does a reply with nothing to show.
             Activation = true;
             ServerMessage token = null;
             bool isNewExist = false;
@@ -162,7 +163,7 @@ public class NewsBoardManager : MonoBehaviour
                     token = JsonConvert.DeserializeObject<ServerMessage>(connector.text);
                     transform.localScale = Vector3.one;
                                         
-                    if (token.off != null)
+                    if (token.off != null && token.off.Length > 0)
                     {                        
                         isNewExist = true;
                         // Offers are assigned before presents, so the offer panel takes slot 0.
@@ -174,13 +175,13 @@ public class NewsBoardManager : MonoBehaviour
 
                         var len = token.present.Length;
                         
-                        for (int i = 0; i < len; i++)
+                        for (int i = 0; i < len && newCounter < newPanel.Length; i++)
                         {
                             AssignPresentProcess2(token.present[i], ref newCounter);
                         }
                     }
 
-                    if (isNewExist)
+                    if (isNewExist && newCounter > 0)
                     {
                         // The board is left at zero scale while active, ready for the following
                         // show step.
@@ -189,12 +190,18 @@ public class NewsBoardManager : MonoBehaviour
                         verticalLayout.StartSortGroup(newPanel, newCounter);
                         GameManager.Ins.ProprationShowNewsPanel();
                     }
+                    else
+                    {
+                        IsChecking = false;
+                        Activation = false;
+                    }
                 }
                 else
                 {
                     // IsChecking is cleared on empty replies and failures. On success it stays
                     // true until Show.
                     IsChecking = false;
+                    Activation = false;
                 }
             }
             catch (Exception E) { Debug.Log("error " + E.ToString());
@@ -208,6 +215,7 @@ public class NewsBoardManager : MonoBehaviour
         {
             IsChecking = false;
         }
+        connector.Dispose();
     }
 
     /// <summary>
@@ -370,12 +378,12 @@ public class NewsBoardManager : MonoBehaviour
 
                     panelTmp.SetBillboardType(clientPresent.imageUrl, 4.5f);
 
-                    // With a billboard and a link, the first click swaps the handler so that later
-                    // clicks only open the link. The coins cannot be credited again.
-                    if (haveExtraordinaryUrl)
-                        onClick += () => { panelTmp.SetEvent(() => { Application.OpenURL(clientPresent.externalUrl); }); };
-
                 }
+
+                // With a link, the first click swaps the handler so that later clicks only open the
+                // link. The coins cannot be credited again.
+                if (haveExtraordinaryUrl)
+                    onClick += () => { panelTmp.SetEvent(() => { Application.OpenURL(clientPresent.externalUrl); }); };
 
                 panelTmp.SetData(clientPresent.title, clientPresent.description, haveBillboard, haveButton, onClick);
 

@@ -29,6 +29,7 @@ public class NotificationPanel : MonoBehaviour
         }
     }
     private CanvasGroup group;
+    private Coroutine loading;
     public bool IsChecking = false;
     public void Initialize()
     {
@@ -59,7 +60,7 @@ public class NotificationPanel : MonoBehaviour
             Activation = false;
         };
         StartCoroutine(MainData.FadeIn(fadeSpeed, group));
-        StartCoroutine(LoadingAnimation(animSpeed));
+        loading = StartCoroutine(LoadingAnimation(animSpeed));
         StartCoroutine(LoadSprite(imageURL, onSelect));
     }
     public void ShowSimpleNotification(float fadeSpeed,string title, string imageURL, UnityAction onSelect , UnityAction onClose)
@@ -76,7 +77,7 @@ public class NotificationPanel : MonoBehaviour
         billboard.gameObject.SetActive(false);
         message.text = title;
 
-        var T = Resources.Load("Warning") as Sprite;
+        var T = Resources.Load<Sprite>("Warning");
         StartCoroutine(MainData.FadeIn(fadeSpeed, group));
 
         SetBillboardTexture(T, onSelect);
@@ -136,7 +137,9 @@ public class NotificationPanel : MonoBehaviour
         button.onClick.AddListener(onSelect);
 
         loadImage.gameObject.SetActive(false);
-        StopAllCoroutines();
+        // Only the spinner is stopped, so a fade that is still running ends as it should.
+        if (loading != null)
+            StopCoroutine(loading);
     }
 
     private void OnClose()
@@ -161,7 +164,10 @@ public class NotificationPanel : MonoBehaviour
         var downloader = new WWW(url);
         yield return downloader;
         var texture = downloader.texture;
-        var rect = new Rect(0, 0, 512, 512);
+        downloader.Dispose();
+        // The whole texture, whatever its size; a failed download gives the engine's small error
+        // texture.
+        var rect = new Rect(0, 0, texture.width, texture.height);
         var T = Sprite.Create(texture, rect, new Vector2(.5f, .5f));
 
 
@@ -228,6 +234,14 @@ public class NotificationPanel : MonoBehaviour
                                 GameManager.Ins.StartPrepareShowPresent(Fa.faConvert(token.present.description),
                                     token.present.imageURL, token.present.coinCount, token.present.presentId);
                             }
+                            else
+                            {
+                                IsChecking = false;
+                            }
+                        }
+                        else
+                        {
+                            IsChecking = false;
                         }
 
 
@@ -255,6 +269,7 @@ public class NotificationPanel : MonoBehaviour
         {
             IsChecking = false;
         }
+        connector.Dispose();
     }
 
 

@@ -87,7 +87,7 @@ public class UserManager : MonoBehaviour
         notifierText.text = string.Format("{2}{1}{0}", Fa.faConvert("در حال دریافت اطلاعات از سرور"), System.Environment.NewLine, Fa.faConvert("لطفا صبر کنید"));
         CommitLayoutState = false;
 
-        StartCoroutine(SendMetaPlayToServer(serverName, serverIp, userId));
+        StartCoroutine(SendMetaPlayToServer(serverName, serverIp, topBoardCount, userId));
     }
 
     public void ShowCheckConnction(string successText, System.Action OnCommit)
@@ -271,6 +271,7 @@ public class UserManager : MonoBehaviour
         {
             onFailur();
         }
+        testRequest.Dispose();
 
         // This runs after the callback has returned, so it stops the loading spinner. It also
         // stops every coroutine the callback started on this component; coroutines started on
@@ -394,7 +395,7 @@ public class UserManager : MonoBehaviour
 
     #region LeaderBoard Requester
 
-    IEnumerator SendMetaPlayToServer(string serverName, string serverIp, int userId)
+    IEnumerator SendMetaPlayToServer(string serverName, string serverIp, int topBoardCount, int userId)
     {
         WWW request = null;
         // This is the only header sent, so the body is read as a form post.
@@ -405,7 +406,7 @@ public class UserManager : MonoBehaviour
         {
             GamepalyData.PlayState[] playedInfo = DataStore.LoadPlayStateList();
             string myArray = JsonConvert.SerializeObject(playedInfo, new IsoDateTimeConverter { DateTimeFormat = "yyyy-MM-dd HH:mm:ss" });
-            string postString = string.Format("method=leaderboard&count=10&userid={0}&array={1}&version={2}", userId , myArray, Application.version);
+            string postString = string.Format("method=leaderboard&count={3}&userid={0}&array={1}&version={2}", userId , myArray, Application.version, topBoardCount);
             postString = SSTCryptographer.Encrypt(postString, "CRYPT_KEY_PLACEHOLDER");
             string url = string.Format("{0}/Dalneto.MiniGames.HarfeHaftom/api/HarfeHaftomUsers/Operation", serverName);
             // The body is "=" followed by the encrypted text, encoded as ASCII.

@@ -165,10 +165,17 @@ public class OnlineTests : GameTest
     public void GiftNotificationCreditsItsCoinsAndSaleNotificationBuysThatPack()
     {
         StartPlaying();
-        GameManager.Ins.StartPrepareShowPresent(Fa("هدیه"), string.Empty, 40, 9);
+        GameManager.Ins.StartPrepareShowPresent(Fa("هدیه"), "http://www.game-server.example/gift.png", 40, 9);
         Host.Wait(1);
-        Tap("Canvas/Notification/Close");
+        Assert.Equal(1, Host.Find("Canvas/Notification").transform.localScale.x);
+        Tap("Canvas/Notification/Billboard");
         Assert.Equal(140, Coins);
+
+        Host.Find("Canvas/Notification").GetComponent<NotificationPanel>()
+            .ShowSimpleNotification(GameManager.fadeSpeed, "t", string.Empty, () => { }, () => { });
+        Host.Wait(1);
+        Assert.Contains(Line("Canvas/Notification/Billboard", "Warning"), Screen);
+        Tap("Canvas/Notification/Close");
 
         string cancelled = null;
         Action<PurchasableVirtualItem> onCancel = item => cancelled = item.ItemId;

@@ -82,7 +82,8 @@ public class ServerReplyTests : GameTest
         StartPlaying();
         using (new Replier("{\"present\":[" +
             "{\"title\":\"t\",\"presentId\":21,\"gift\":30,\"presentType\":\"ordinary\",\"description\":\"d\"}," +
-            "{\"title\":\"l\",\"presentId\":22,\"gift\":0,\"presentType\":\"ordinary\",\"description\":\"d\",\"externalUrl\":\"" + page + "\"}]," +
+            "{\"title\":\"l\",\"presentId\":22,\"gift\":0,\"presentType\":\"ordinary\",\"description\":\"d\",\"externalUrl\":\"" + page + "\"}," +
+            "{\"title\":\"c\",\"presentId\":23,\"gift\":40,\"presentType\":\"ordinary\",\"description\":\"d\",\"externalUrl\":\"" + page + "\"}]," +
             "\"off\":[{\"title\":\"o\",\"description\":\"d\",\"percentage\":10,\"packageCode\":\"Coin_2\"}," +
             "{\"title\":\"o\",\"description\":\"d\",\"percentage\":50,\"packageCode\":\"Coin_5\"}]}"))
         {
@@ -93,6 +94,9 @@ public class ServerReplyTests : GameTest
             Assert.True(MainData.IsCoinIdSigned(21));
             Tap(News + "[2]/Button");
             Assert.Contains(page, EngineHost.OpenedUrls);
+            Tap(News + "[3]/Button");
+            Tap(News + "[3]/Button");
+            Assert.Equal(170, Coins);
             Tap("Canvas/NewsBoard/Close");
 
             Host.Run("focus");
@@ -119,6 +123,34 @@ public class ServerReplyTests : GameTest
             Host.Wait(3);
             Assert.DoesNotContain("Canvas/NewsBoard", Screen);
             Assert.Contains("button " + Pack(0), Screen);
+        }
+    }
+
+    [Fact]
+    public void NewsWithNothingToShowEndsTheCheckAndABillboardThatDoesNotLoadStopsItsSpinner()
+    {
+        StartPlaying();
+        var notification = Host.Find("Canvas/Notification").GetComponent<NotificationPanel>();
+        var billboard = "{\"present\":[{\"title\":\"t\",\"presentId\":1,\"presentType\":\"ordinary\"," +
+            "\"description\":\"d\",\"imageUrl\":\"http://www.game-server.example/news.png\"}]}";
+        using (new Replier("", "{}", "{}", billboard, "not an image"))
+        {
+            Host.Run("focus");
+            Host.Wait(1);
+            Assert.DoesNotContain("Canvas/NewsBoard", Screen);
+            Host.Run("focus");
+            Host.Wait(1);
+            MainData.Ins.StartCoroutine(notification.CheckForServerMessage(30, GameManager.cryptKey, GameManager.serverIP));
+            Host.Wait(1);
+            Assert.False(notification.IsChecking);
+            Assert.DoesNotContain("Canvas/NewsBoard", Screen);
+            Assert.Contains("button " + Pack(0), Screen);
+
+            Host.Run("focus");
+            Host.Wait(1);
+            Assert.Contains(Line(News + "[0]/Title", "t"), Screen);
+            Assert.Contains("image  " + News + "[0]/Billboard", Screen);
+            Assert.False(Host.Find(News + "[0]/Loading").activeSelf);
         }
     }
 

@@ -385,6 +385,12 @@ namespace UnityEngine
             });
         }
 
+        internal static void StopCoroutine(Coroutine coroutine)
+        {
+            coroutine.stopped = true;
+            coroutines.Remove(coroutine);
+        }
+
         private static void Resume(Predicate<Coroutine> due)
         {
             foreach (var coroutine in coroutines.ToArray())

@@ -36,10 +36,15 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// A blank sprite.
+        /// A blank sprite; as in the engine, a rect larger than the texture throws.
         /// </summary>
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
+            if (rect.width > texture.width || rect.height > texture.height)
+            {
+                throw new ArgumentException(string.Format("Could not create sprite {0}x{1} from a {2}x{3} texture.",
+                    rect.width, rect.height, texture.width, texture.height));
+            }
             return new Sprite();
         }
     }

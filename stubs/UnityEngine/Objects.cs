@@ -620,5 +620,10 @@ namespace UnityEngine
         {
             EngineHost.StopCoroutines(this);
         }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            EngineHost.StopCoroutine(routine);
+        }
     }
 }

@@ -156,8 +156,10 @@ namespace UnityEngine
             }
             if (extension == ".png" || extension == ".jpg")
             {
+                // As in the engine, only a load that asks for a Sprite gets one; any other gets the
+                // texture.
                 var texture = new Texture2D(bytes);
-                if (type == typeof(Texture2D))
+                if (type != typeof(Sprite))
                 {
                     return texture;
                 }
