@@ -456,7 +456,7 @@ public class GameManager : MonoBehaviour
     public static void ShowAdd(int minAward, Action<bool, bool, int> onDone)
     {
         var tapsell = DeveloperCtaInterface.getInstance();
-        tapsell.showNewCta(3, minAward, onDone);
+        tapsell.showNewCta((int)AddType.VIDEO_PLAY, minAward, onDone);
     }
 
     /// <summary>

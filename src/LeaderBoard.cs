@@ -19,7 +19,7 @@ public class LeaderboardPack
     public LeaderboardData leaderboard;
 }
 /// <summary>
-/// Three tabbed boards; tab 2 is the default one, opened on Initilize and on ResetTabs.
+/// Three tabbed boards; the weekly one is the default, opened on Initilize and on ResetTabs.
 /// </summary>
 public class LeaderBoard : MonoBehaviour
 {
@@ -90,8 +90,8 @@ public class LeaderBoard : MonoBehaviour
         // Index 15 falls in the normal-row range only while topBoardCount is at most 15 and the
         // total row count is above 15.
         defualtFontSize = board[0].GetBorad[15].GetFontSize;
-        board[2].SetActivation(true, tabOnSprit, textOnColor);
-        lastOpenTab = 2;
+        board[(int)BoardType.Weakly].SetActivation(true, tabOnSprit, textOnColor);
+        lastOpenTab = (int)BoardType.Weakly;
     }
 
     /// <summary>
@@ -152,7 +152,7 @@ public class LeaderBoard : MonoBehaviour
     public void ResetTabs()
     {
         board[lastOpenTab].SetActivation(false, tabOffSprit, textOffColor);
-        board[2].SetActivation(true, tabOnSprit, textOnColor);
-        lastOpenTab = 2;
+        board[(int)BoardType.Weakly].SetActivation(true, tabOnSprit, textOnColor);
+        lastOpenTab = (int)BoardType.Weakly;
     }
 }

@@ -177,7 +177,7 @@ public class MainMenu : MonoBehaviour
             {
                 // The blur is cleared only in the hide callback, after the popup has finished
                 // closing.
-                popupMenu.Hide(4.5f, () => { gameManager.blurBackground = false; });
+                popupMenu.Hide(GameManager.fadeSpeed, () => { gameManager.blurBackground = false; });
                 SoundManager.Ins.PlayPopupClick();
             });
         }

@@ -184,7 +184,7 @@ public class UserManager : MonoBehaviour
         {
             CommitLayoutState = false;
             StartCoroutine(LoadingAnimation(animSpeed));
-            StartCoroutine(SendUserNameToServer("http://203.0.113.10", "http://www.game-server.example", input, "CRYPT_KEY_PLACEHOLDER"));
+            StartCoroutine(SendUserNameToServer(GameManager.serverIP, GameManager.serverDomain, input, "CRYPT_KEY_PLACEHOLDER"));
             notifierText.text = string.Format("{0}{1}{2}", Fa.faConvert("در حال برقراری ارتباط با سرور"), System.Environment.NewLine, Fa.faConvert("لطفا کمی صبر کنید"));
         }
     }
