@@ -79,9 +79,7 @@ public class ChooseTable : MonoBehaviour
     {
         for (int i = 0; i < solveValue.Length; i++)
         {
-            TableButton element = null;
-            element = tableList[i];
-            element.SetState = solveValue[i];
+            tableList[i].SetState = solveValue[i];
         }
 
         for (int i = solveValue.Length; i < tableList.Count; i++)

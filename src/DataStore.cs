@@ -247,14 +247,14 @@ public class DataStore {
     public static object[] LoadAllTableData()
     {
         int count = 0;
-        string path = string.Format(string.Format("{0}/Data/Data{1}.bin", DataPath, count + 1));
+        string path = string.Format("{0}/Data/Data{1}.bin", DataPath, count + 1);
 
         ArrayList tableDicList = new ArrayList(20);
         while (File.Exists(path))
         {
             tableDicList.Add(LoadTableDictionary(count * 15));
             count++;
-            path = string.Format(string.Format("{0}/Data/Data{1}.bin", DataPath, count + 1));
+            path = string.Format("{0}/Data/Data{1}.bin", DataPath, count + 1);
         }
 
         return tableDicList.ToArray();

@@ -817,16 +817,14 @@ public class GameManager : MonoBehaviour
     /// </summary>
     public int AfterCompeletTable()
     {
-        int selectedTableId = selectedCat;
-
-        int completeCount = saveData.IncreaseTableCount(packData[selectedTableId].name);
+        int completeCount = saveData.IncreaseTableCount(packData[selectedCat].name);
 
         OnMainMenuLoad = mainMenu.RefreshButton(completeCount,
-            GetTableCount(packData[selectedTableId].name), selectedTableId, DisableIgonrePanel);
+            GetTableCount(packData[selectedCat].name), selectedCat, DisableIgonrePanel);
 
         if (OnMainMenuLoad != null)
         {
-            saveData.ChangeCategoryState(20, packData[selectedTableId].name);
+            saveData.ChangeCategoryState(20, packData[selectedCat].name);
             _gamePlay.StartCoroutine(BackToMainMenu(6));
         }
         else
@@ -837,7 +835,7 @@ public class GameManager : MonoBehaviour
         StartCoroutine(
             MainData.IAsyncAction(.8f, () => DataStore.SaveData(saveData, "GameData")));
 
-        int awardAmount = packData[selectedTableId].GiftCoin;
+        int awardAmount = packData[selectedCat].GiftCoin;
 
         SoundManager.Ins.PlayCompeleteTableMusic();
 
@@ -859,8 +857,7 @@ public class GameManager : MonoBehaviour
     public void EnableTableListMenu()
     {
         SoundManager.Ins.PlayMainMusic();
-        int selectedTableId = selectedCat;
-        int[] cateogryTable = LoadCategoryTableId(packData[selectedTableId].name);
+        int[] cateogryTable = LoadCategoryTableId(packData[selectedCat].name);
         int[] solvedState = LoadCategorySolveState(cateogryTable);
         chooseMenu.Activation = true;
 

@@ -184,8 +184,7 @@ public class PurchaseManager : MonoBehaviour
                 if (purchaseItem[j].ItemId == packCode[i])
                 {
                     offSaleEffect[j].Activation = true;
-                    var t = j;
-                    offSaleEffect[j].Position = purchaseItem[t].Position;
+                    offSaleEffect[j].Position = purchaseItem[j].Position;
                     int price = (int)(purchaseItem[j].Price * ((100 - precentage[i]) / 100f));
                     offSaleEffect[j].SetPriceText = string.Format("{1}{0}", price, Fa.faConvert("تومان"));
                     offSaleEffect[j].SetPrecentText = string.Format("{0}%", precentage[i]);
@@ -205,9 +204,8 @@ public class PurchaseManager : MonoBehaviour
             if (purchaseItem[i].ItemId == packId)
             {
                 offSaleEffect[0].Activation = true;
-                var j = i;
                 transform.localScale = Vector3.one;
-                offSaleEffect[0].Position = purchaseItem[j].Position;
+                offSaleEffect[0].Position = purchaseItem[i].Position;
                 if (!Activation)
                     transform.localScale = Vector3.zero;
                 offSaleEffect[0].SetPriceText = string.Format("{1}{0}", purchaseItem[i].OffSellPrice, Fa.faConvert("تومان"));
