@@ -170,14 +170,14 @@ public class GameManager : MonoBehaviour
         byte[] tableByte = (Resources.Load("tables") as TextAsset).bytes;
         byte[] metaGroupByte = (Resources.Load("MetaGroup") as TextAsset).bytes;
 
-        Action stuff = () =>
+        Action decodeTables = () =>
         {
             tableBuffer = DataStore.LoadTableFromDic(tableByte, cryptKey);
             tableGroup = DataStore.LoadMetaGroupFromDic(metaGroupByte);
         };
         // BeginInvoke runs the decoding on a thread-pool thread, so the panel setup below overlaps
         // with it until the WaitOne further down.
-        var async = stuff.BeginInvoke(null, null);
+        var async = decodeTables.BeginInvoke(null, null);
 
         slideManager.Initialize();
 

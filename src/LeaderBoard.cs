@@ -67,23 +67,23 @@ public class LeaderBoard : MonoBehaviour
         {
             // Each board gets topBoardCount large rows followed by remainBoardCount normal rows,
             // in that order.
-            PlayerBoard[] playerBoard_Prefabs = new PlayerBoard[topBoardCount + remainBoardCount];
+            PlayerBoard[] rows = new PlayerBoard[topBoardCount + remainBoardCount];
             Transform boardParent = board[i].tabContent.transform.FindChild("Player List");
             for (int j = 0; j < topBoardCount; j++)
             {
-                playerBoard_Prefabs[j] = Instantiate(topBoardPrefab).GetComponent<PlayerBoard>();
-                playerBoard_Prefabs[j].Initilize(boardParent);
+                rows[j] = Instantiate(topBoardPrefab).GetComponent<PlayerBoard>();
+                rows[j].Initilize(boardParent);
             }
 
             for (int j = topBoardCount; j < topBoardCount + remainBoardCount; j++)
             {
-                playerBoard_Prefabs[j] = Instantiate(defualtBoardPrefab).GetComponent<PlayerBoard>();
-                playerBoard_Prefabs[j].Initilize(boardParent);
+                rows[j] = Instantiate(defualtBoardPrefab).GetComponent<PlayerBoard>();
+                rows[j].Initilize(boardParent);
             }
             int tabIndex = i;
             // lastOpenTab is read when the tab is clicked rather than when the listener is added,
             // so the tab that was open at that time gets switched off.
-            board[i].Initilize(playerBoard_Prefabs, () => OnClickTab(tabIndex, lastOpenTab));
+            board[i].Initilize(rows, () => OnClickTab(tabIndex, lastOpenTab));
             board[i].SetActivation(false, tabOffSprit, textOffColor);
         }
         topFontSize = board[0].GetBorad[0].GetFontSize;

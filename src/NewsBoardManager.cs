@@ -177,7 +177,7 @@ public class NewsBoardManager : MonoBehaviour
                         
                         for (int i = 0; i < len && newCounter < newPanel.Length; i++)
                         {
-                            AssignPresentProcess2(token.present[i], ref newCounter);
+                            AssignPresentProcess(token.present[i], ref newCounter);
                         }
                     }
 
@@ -222,7 +222,7 @@ public class NewsBoardManager : MonoBehaviour
     /// The value of presentType decides the panel. Unknown types fill no slot. A "vip" present
     /// fills a slot only while unclaimed, but a "daily" present always fills one.
     /// </summary>
-    void AssignPresentProcess2(ClientPresent clientPresent, ref int counter)
+    void AssignPresentProcess(ClientPresent clientPresent, ref int counter)
     {
         switch (clientPresent.presentType.ToLower())
         {
@@ -510,16 +510,16 @@ public class NewsBoardManager : MonoBehaviour
         }
         newPanel[counter].SetData(clientOff[0].title, message, setBilloff, true, onClick);
 
-        int[] n = new int[clientOff.Length];
-        string[] s = new string[clientOff.Length];
+        int[] percentages = new int[clientOff.Length];
+        string[] packageCodes = new string[clientOff.Length];
         for (int i = 0; i < clientOff.Length; i++)
         {
-            s[i] = clientOff[i].packageCode;
-            n[i] = clientOff[i].percentage;
+            packageCodes[i] = clientOff[i].packageCode;
+            percentages[i] = clientOff[i].percentage;
         }
 
         counter++;
-        GameManager.Ins.ApplyOffSell(s, n);
+        GameManager.Ins.ApplyOffSell(packageCodes, percentages);
     }
 
     /// <summary>

@@ -30,15 +30,15 @@ public class PurchaseManager : MonoBehaviour
         StorEventHandler.OnPurchaseCancle = OnCancle;
         handler = new StorEventHandler();
 
-        VirtualCurrency[] VousCurrency =
+        VirtualCurrency[] currencies =
             (from tmp in data.coinCurrency select tmp.ConvertToVirtualCurrency()).ToArray();
 
         itemIdToAmount = new Dictionary<string, string>(data.coinPack.Length);
-        VirtualCurrencyPack[] VouPacks =
+        VirtualCurrencyPack[] currencyPacks =
             (from tmp in data.coinPack select GetVirtualPack(tmp)
             ).ToArray();
 
-        SoomlaStore.Initialize(new PurchaseLogic(VousCurrency, VouPacks));
+        SoomlaStore.Initialize(new PurchaseLogic(currencies, currencyPacks));
 
         for (int i = 0; i < offSaleEffect.Length; i++)
             offSaleEffect[i].Initilize();
