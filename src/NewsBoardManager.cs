@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DalnetoBase.Web.Encryption;
 using Newtonsoft.Json;
 using UnityEngine;
-using UnityEngine.Networking;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,7 +1,6 @@
 // Plain stand-in for part of Unity's engine: WWW, which makes the real HTTP request through the
 // .NET web stack (through the http_proxy setting when it is set; without it only to local
-// addresses) and has finished it when its constructor returns; and the UnityEngine.Networking
-// namespace.
+// addresses) and has finished it when its constructor returns.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -116,15 +115,5 @@ namespace UnityEngine
         public void Dispose()
         {
         }
-    }
-}
-
-namespace UnityEngine.Networking
-{
-    /// <summary>
-    /// Placeholder: the scripts import this namespace but use WWW.
-    /// </summary>
-    public static class NetworkingStandIn
-    {
     }
 }
