@@ -14,7 +14,7 @@ namespace UnityEngine
     /// </summary>
     public static class EngineHost
     {
-        private const double Step = 0.02;
+        internal const double Step = 0.02;
 
         private static readonly List<GameObject> roots = new List<GameObject>();
         private static readonly List<MonoBehaviour> pendingStarts = new List<MonoBehaviour>();
@@ -545,8 +545,8 @@ namespace UnityEngine
     /// </summary>
     public static class Time
     {
-        public static float deltaTime { get { return 0.02f; } }
-        public static float fixedDeltaTime { get { return 0.02f; } }
+        public static float deltaTime { get { return (float)EngineHost.Step; } }
+        public static float fixedDeltaTime { get { return (float)EngineHost.Step; } }
     }
 
     public static class Input

@@ -77,16 +77,11 @@ namespace UnityEngine
 
     public sealed class GameObject : Object
     {
-        private string objectName;
         internal bool active = true;
         private Transform transformRef;
         internal readonly List<Component> components = new List<Component>();
         internal bool prefabRoot;
         internal bool destroyed;
-
-        public GameObject() : this("New Game Object")
-        {
-        }
 
         public GameObject(string name) : this(name, true)
         {
@@ -95,17 +90,11 @@ namespace UnityEngine
 
         internal GameObject(string name, bool withTransform)
         {
-            objectName = name;
+            this.name = name;
             if (withTransform)
             {
                 Attach(new RectTransform());
             }
-        }
-
-        public override string name
-        {
-            get { return objectName; }
-            set { objectName = value; }
         }
 
         public Transform transform { get { return transformRef; } }
@@ -563,9 +552,7 @@ namespace UnityEngine
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
             int i = (int)axis;
-            Vector2 delta = m_SizeDelta;
-            delta[i] = size - (m_AnchorMax[i] - m_AnchorMin[i]) * ParentSize[i];
-            m_SizeDelta = delta;
+            m_SizeDelta[i] = size - (m_AnchorMax[i] - m_AnchorMin[i]) * ParentSize[i];
         }
     }
 

@@ -201,7 +201,7 @@ namespace UnityEngine
                 Object mapped;
                 return map.TryGetValue(o, out mapped) ? mapped : o;
             };
-            foreach (var pair in new List<KeyValuePair<Object, Object>>(map))
+            foreach (var pair in map)
             {
                 if (pair.Key is Component)
                 {
