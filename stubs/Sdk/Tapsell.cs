@@ -7,11 +7,6 @@ public class TapsellDeveloper
 {
     private static TapsellDeveloper instance;
 
-    /// <summary>
-    /// The key given to setKey.
-    /// </summary>
-    public string Key { get; private set; }
-
     public static TapsellDeveloper getInstance()
     {
         if (instance == null)
@@ -23,7 +18,6 @@ public class TapsellDeveloper
 
     public void setKey(string key)
     {
-        Key = key;
     }
 }
 

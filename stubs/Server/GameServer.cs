@@ -55,7 +55,7 @@ public class GameServer
         public Row[] userposition;
     }
 
-    private class Pack
+    private class LeaderboardPack
     {
         public Board leaderboard;
         public Board mleaderboard;
@@ -406,7 +406,7 @@ public class GameServer
             }
 
             DateTime now = DateTime.Now;
-            var pack = new Pack
+            var pack = new LeaderboardPack
             {
                 leaderboard = MakeBoard(userId, count, DateTime.MinValue),
                 mleaderboard = MakeBoard(userId, count, now.AddDays(-30)),

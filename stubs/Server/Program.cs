@@ -21,15 +21,15 @@ public static class Program
         }
         string[] keys = keysText.Split(',');
 
-        string news = Environment.GetEnvironmentVariable("SERVER_NEWS");
-        if (string.IsNullOrEmpty(news))
+        string newsFile = Environment.GetEnvironmentVariable("SERVER_NEWS");
+        if (string.IsNullOrEmpty(newsFile))
         {
-            news = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "news.json");
+            newsFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "news.json");
         }
 
-        string db = Environment.GetEnvironmentVariable("SERVER_DB");
+        string dbFile = Environment.GetEnvironmentVariable("SERVER_DB");
 
-        var server = new GameServer(port, keys, news, string.IsNullOrEmpty(db) ? null : db);
+        var server = new GameServer(port, keys, newsFile, dbFile);
         server.Start();
         Console.WriteLine("Server listening on http://127.0.0.1:" + server.Port);
 
