@@ -128,15 +128,15 @@ public static class Scene
         var panel = Panel(root, "Gameplay");
         var gameplay = panel.AddComponent<Gameplay>();
         gameplay.group = panel.AddComponent<CanvasGroup>();
-        var T = panel.transform;
-        Set(gameplay, "tableNumberText", Label(T, "Number", string.Empty));
+        var panelTransform = panel.transform;
+        Set(gameplay, "tableNumberText", Label(panelTransform, "Number", string.Empty));
         Set(gameplay, "solveColor", Color.green);
 
-        var questions = Panel(T, "Questions");
+        var questions = Panel(panelTransform, "Questions");
         questions.AddComponent<VerticalLayoutGroup>();
         Set(gameplay, "questionSection", questions.AddComponent<QuestionSection>());
 
-        var answer = Panel(T, "Answer");
+        var answer = Panel(panelTransform, "Answer");
         var input = answer.AddComponent<InputAnswer>();
         Set(input, "warningColor", Color.red);
         Set(input, "background", answer.AddComponent<Image>());
@@ -146,16 +146,16 @@ public static class Scene
         Set(input, "inputText", typed);
         Set(gameplay, "inputAnswer", input);
 
-        var keys = Panel(T, "Keyboard");
+        var keys = Panel(panelTransform, "Keyboard");
         keys.AddComponent<GridLayoutGroup>();
         Set(gameplay, "keyboard", keys.AddComponent<Keyboard>());
 
-        Set(gameplay, "hintButton", MakeButton(T, "HintButton", "Hint"));
-        Set(gameplay, "clearButton", MakeButton(T, "Clear", "Clear"));
-        Set(gameplay, "replayButton", MakeButton(T, "Replay", "Replay"));
-        MakeButton(T, "Back", "Back");
+        Set(gameplay, "hintButton", MakeButton(panelTransform, "HintButton", "Hint"));
+        Set(gameplay, "clearButton", MakeButton(panelTransform, "Clear", "Clear"));
+        Set(gameplay, "replayButton", MakeButton(panelTransform, "Replay", "Replay"));
+        MakeButton(panelTransform, "Back", "Back");
 
-        var rewardPanel = Panel(T, "Reward");
+        var rewardPanel = Panel(panelTransform, "Reward");
         rewardPanel.AddComponent<CanvasGroup>();
         var reward = rewardPanel.AddComponent<RewardSection>();
         reward.coinRain = Panel(rewardPanel.transform, "CoinRain").AddComponent<ParticleSystem>();

@@ -16,7 +16,7 @@ public class GameRulesTests : GameTest
             .Invoke(target, args);
     }
 
-    private static PackData Pack(string name, int coin, int star)
+    private static PackData NewPack(string name, int coin, int star)
     {
         return new PackData(name) { CoinCost = coin, StarCost = star };
     }
@@ -27,7 +27,7 @@ public class GameRulesTests : GameTest
         StartPlaying();
         Assert.Equal(4, GameManager.saveData.lastLockPack);
 
-        var packs = new[] { Pack("a", 0, 0), Pack("b", -1, 1), Pack("c", -1, 3), Pack("d", -1, 0) };
+        var packs = new[] { NewPack("a", 0, 0), NewPack("b", -1, 1), NewPack("c", -1, 3), NewPack("d", -1, 0) };
         var save = new SaveGame(packs, 1);
         Assert.Equal(2, Call(GameManager.Ins, "CheckToUnlockPack", 0, packs, save, 2));
         Assert.Equal(10, save.GetPackState("b"));
@@ -55,7 +55,7 @@ public class GameRulesTests : GameTest
         var english = Tables[PackTables(3)[0]].questionData[0].Answer;
         var persian = Tables[PackTables(0)[0]].questionData[0].Answer;
 
-        OpenTable(Unsolved + "CategoryButton(Clone)[3]", 0);
+        OpenTable(Pack(3), 0);
         ChooseHint(0, 2);
         Assert.Contains("Canvas/Gameplay/Answer/Hint: " + english[0] + " " + english[1] + " - ", Screen);
         Host.Key("escape");

@@ -34,7 +34,6 @@ public class OnlineTests : GameTest
         Host.Wait(1);
         Tap("Canvas/LeaderBoard/WeekTab");
         var screen = Screen;
-        var week = "Canvas/LeaderBoard/Week/Player List/";
         Assert.Single(Regex.Matches(screen, "/Name: " + name));
         Assert.Contains("/Avatar: player", screen);
         Assert.DoesNotContain("Canvas/LeaderBoard/AllTime/", screen);
@@ -42,7 +41,7 @@ public class OnlineTests : GameTest
         Tap("Canvas/LeaderBoard/AllTimeTab");
         screen = Screen;
         Assert.Contains("Canvas/LeaderBoard/AllTime/Player List/TopRow(Clone)[0]/Name", screen);
-        Assert.DoesNotContain(week, screen);
+        Assert.DoesNotContain("Canvas/LeaderBoard/Week/Player List/", screen);
         Tap("Canvas/LeaderBoard/Back");
         Host.Wait(1);
         Assert.Contains("button Canvas/MainMenu/LeaderBoard", Screen);

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The example host's jobs: start, the sound toggle, back and quit.
+/// Starting the game, the sound toggle, back and quit.
 /// </summary>
 public class StartTests : GameTest
 {
