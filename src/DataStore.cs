@@ -491,22 +491,28 @@ public class DataStore {
         return success;
     }
 
+    // Saves wait for one another: the game's background saves of one file can start together
+    private static readonly object saveLock = new object();
+
     // SaveData
     public static bool SaveData<T>(T data, string fileName)
     {
         bool success = false;
 
-        T saveData = LoadData<T>(fileName);
-        if (saveData != null)
+        lock (saveLock)
         {
-            string path = string.Format("{0}/Data/{1}.bin", DataPath, fileName);
-            using (FileStream stream = File.OpenWrite(path))
+            T saveData = LoadData<T>(fileName);
+            if (saveData != null)
             {
-                stream.Seek(0, SeekOrigin.Begin);
-                saveData = data;
-                BinaryFormatter formatter = new BinaryFormatter();
-                formatter.Serialize(stream, saveData);
-                success = true;
+                string path = string.Format("{0}/Data/{1}.bin", DataPath, fileName);
+                using (FileStream stream = File.OpenWrite(path))
+                {
+                    stream.Seek(0, SeekOrigin.Begin);
+                    saveData = data;
+                    BinaryFormatter formatter = new BinaryFormatter();
+                    formatter.Serialize(stream, saveData);
+                    success = true;
+                }
             }
         }
         return success;

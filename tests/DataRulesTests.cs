@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using GamepalyData;
 using UnityEngine;
 using Xunit;
@@ -68,6 +69,21 @@ public class DataRulesTests : GameTest
         save = DataStore.LoadData<SaveGame>("GameData");
         Assert.Equal(packs.Length, save.PackCount);
         Assert.Equal(12, PlayerPrefs.GetInt("versionKey"));
+    }
+
+    [Fact]
+    public async Task TwoSavesOfOneFileAtOnceBothSucceedAndTheFileReadsBack()
+    {
+        Awake();
+        var save = DataStore.LoadData<SaveGame>("GameData");
+        save.GetTableSave(1).questionState[0] = true;
+        for (int i = 0; i < 100; i++)
+        {
+            var saves = await Task.WhenAll(Task.Run(() => DataStore.SaveData(save, "GameData")),
+                Task.Run(() => DataStore.SaveData(save, "GameData")));
+            Assert.Equal(new[] { true, true }, saves);
+        }
+        Assert.True(DataStore.LoadData<SaveGame>("GameData").GetTableSave(1).questionState[0]);
     }
 
     [Fact]
